@@ -1,0 +1,5 @@
+namespace Ixdalin.MapViewer.App.Wpf;
+
+public partial class App : Application
+{
+}

@@ -1,0 +1,8 @@
+namespace Ixdalin.MapView.Core.Authorization;
+
+public interface IAuthorizationPolicy
+{
+	AuthorizationPolicyType Type { get; }
+
+	bool IsAuthorized(Session session);
+}

@@ -1,0 +1,6 @@
+namespace Ixdalin.MapView.Core.Desktop.Authorization;
+
+public class DefaultSessionProvider : ISessionProvider
+{
+	public Session Session => Session.Current;
+}

@@ -1,0 +1,13 @@
+namespace Ixdalin.MapView.Core.Desktop.Mediator;
+
+public interface IMapViewMediator
+{
+}
+
+public class MapViewMediator : IMapViewMediator
+{
+	public MapViewMediator(EditorViewModel editor, SceneListViewModel sceneList, SceneNodesViewModel sceneNodes,
+		IntrusionAreaListViewModel intrusionAreas)
+	{
+	}
+}
