@@ -299,32 +299,38 @@ namespace Ixdalin.MapViewer.App.Wpf.ViewModels
 
 			_isLoggingOff = true;
 
-			// Notifications stop first, so no map, state, alarm or access-event push reaches a
-			// list while it is being torn down. The extension modules are terminated last, after
-			// the lists and the visual repository.
-			await _notificationManager.TerminateAsync();
-			await _alarmListViewModel.TerminateAsync(false);
-			await SceneListViewModel.TerminateAsync();
-			await _accessAreaListViewModel.TerminateAsync();
-			await _intrusionAreaListViewModel.TerminateAsync();
-			await _accessEventsListViewModel.TerminateAsync();
-			await _sceneNodeRepository.TerminateAsync();
-			await TerminateExtensionManagerAsync();
-
-			// LogoffAsync runs only when a session exists, but Session.End always runs so local
-			// session state is cleared either way.
-			if (Session.Current != null)
+			try
 			{
-				await Session.Current?.LogoffAsync();
+				// Notifications stop first, so no map, state, alarm or access-event push reaches a
+				// list while it is being torn down. The extension modules are terminated last, after
+				// the lists and the visual repository.
+				await _notificationManager.TerminateAsync();
+				await _alarmListViewModel.TerminateAsync(false);
+				await SceneListViewModel.TerminateAsync();
+				await _accessAreaListViewModel.TerminateAsync();
+				await _intrusionAreaListViewModel.TerminateAsync();
+				await _accessEventsListViewModel.TerminateAsync();
+				await _sceneNodeRepository.TerminateAsync();
+				await TerminateExtensionManagerAsync();
+
+				// LogoffAsync runs only when a session exists, but Session.End always runs so local
+				// session state is cleared either way.
+				if (Session.Current != null)
+				{
+					await Session.Current?.LogoffAsync();
+				}
+
+				Session.End();
+
+				// Switching back to the logon page is the final step. The flag is cleared only
+				// afterwards, so a new logon cannot overlap the teardown, and also when a step above
+				// throws, so that a later logoff can run again.
+				SelectedIndex = 0;
 			}
-
-			Session.End();
-
-			// Switching back to the logon page is the final step. The flag is cleared only
-			// afterwards, so a new logon cannot overlap the teardown. If any step above throws,
-			// _isLoggingOff stays true and later logoffs are ignored.
-			SelectedIndex = 0;
-			_isLoggingOff = false;
+			finally
+			{
+				_isLoggingOff = false;
+			}
 		}
 
 		/// <summary>
