@@ -319,16 +319,14 @@ namespace Ixdalin.MapViewer.App.Wpf.ViewModels
 				{
 					await Session.Current?.LogoffAsync();
 				}
-
-				Session.End();
-
-				// Switching back to the logon page is the final step. The flag is cleared only
-				// afterwards, so a new logon cannot overlap the teardown, and also when a step above
-				// throws, so that a later logoff can run again.
-				SelectedIndex = 0;
 			}
 			finally
 			{
+				Session.End();
+
+				// Switching back to the logon page is the final step, also when a step above throws.
+				// The flag is cleared only afterwards, so a new logon cannot overlap the teardown.
+				SelectedIndex = 0;
 				_isLoggingOff = false;
 			}
 		}
