@@ -317,7 +317,7 @@ namespace Ixdalin.MapViewer.App.Wpf.ViewModels
 				// session state is cleared either way.
 				if (Session.Current != null)
 				{
-					await Session.Current?.LogoffAsync();
+					await Session.Current.LogoffAsync();
 				}
 			}
 			finally
