@@ -74,17 +74,17 @@ namespace Ixdalin.MapViewer.App.Wpf.ViewModels
 
 		#region Constructors
 
-		public MainWindowViewModel(ILogger logger, ISnackbarMessageQueue snackbarClient)
+		public MainWindowViewModel(ILogger logger, ISnackbarMessageQueue snackbarMessageQueue)
 		{
 			_logger = logger ?? throw new ArgumentNullException(nameof(logger));
-			if (snackbarClient == null)
+			if (snackbarMessageQueue == null)
 			{
-				throw new ArgumentNullException(nameof(snackbarClient));
+				throw new ArgumentNullException(nameof(snackbarMessageQueue));
 			}
 
 			_logger.Verbose("Initializing MainWindowViewModel...");
 
-			_snackbarClient = new SnackbarClient(snackbarClient);
+			_snackbarClient = new SnackbarClient(snackbarMessageQueue);
 			_wpfContext = new WpfContext();
 			// MessageBoxes is static, so this sets the shared UI context for every message box in
 			// the process.
@@ -116,7 +116,7 @@ namespace Ixdalin.MapViewer.App.Wpf.ViewModels
 			var sceneNodeViewModelFactory = new SceneNodeViewModelFactory(ExtensionManager.Instance, _policy, _sceneNodeRepository);
 			SceneListViewModel = new SceneListViewModel(_policy, sceneNodeViewModelFactory, _notificationManager.Map, _wpfContext);
 			_sceneNodesViewModel = new SceneNodesViewModel(_policy, _sceneNodeRepository);
-			var mapViewModel = new MapViewModel(SceneListViewModel, _policy, sceneNodeViewModelFactory, snackbarClient);
+			var mapViewModel = new MapViewModel(SceneListViewModel, _policy, sceneNodeViewModelFactory, snackbarMessageQueue);
 			_alarmListViewModel = new AlarmListViewModel(_wpfContext, _snackbarClient, _notificationManager.Alarms, _policy);
 			_accessAreaListViewModel = new AccessAreaListViewModel();
 			_intrusionAreaListViewModel = new IntrusionAreaListViewModel(_policy);
